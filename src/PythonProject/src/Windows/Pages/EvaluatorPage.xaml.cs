@@ -41,6 +41,7 @@ namespace sheep.src.Windows.Pages
         {
             foreach (KeyValuePair<int, RackInfo> entry in EvaluationControl.rackInfoMap)
             {
+                this.Dispatcher.Invoke(() => { ProgressControl.RackEvaluatorProgressLogPrintLn("Rack " + entry.Key + ": " + entry.Value); });
             }
         }
 
