@@ -17,8 +17,8 @@ namespace sheep.src.Windows.Pages
     {
 
         private int MAX_NUMBER_OF_RETRIES = 3;
-        private int WAITING_FOR_RF_MAX_RETIRES = 3; // 3 times * 3000ms = total of 9000ms / 9 sec total
-        private int GET_VERSION_RETIRES = 5;
+        private int WAITING_FOR_RF_MAX_RETRIES = 3; // 3 times * 3000ms = total of 9000ms / 9 sec total
+        private int GET_VERSION_RETRIES = 5;
         public bool evaluationComplete = false;
 
         public Dictionary<int, RackInfo> rackInfoMap = new Dictionary<int, RackInfo>();
@@ -71,13 +71,13 @@ namespace sheep.src.Windows.Pages
                     bootloaderVersion = SheepConstants.UNKNOWN_VERSION;
 
                     int versionRetry = 0;
-                    while (rackVersion == SheepConstants.UNKNOWN_VERSION && versionRetry < GET_VERSION_RETIRES)
+                    while (rackVersion == SheepConstants.UNKNOWN_VERSION && versionRetry < GET_VERSION_RETRIES)
                     {
                         rackVersion = Application.ReadRackVersion(rack);
                         versionRetry++;
                         if (rackVersion == SheepConstants.UNKNOWN_VERSION)
                         {
-                            this.Dispatcher.Invoke(() => { ProgressControl.RackEvaluatorProgressLogPrintLn("Unable to reach system. Attemping to read rack version. Failed attempt " + versionRetry + "/" + GET_VERSION_RETIRES + ". Trying again."); });
+                            this.Dispatcher.Invoke(() => { ProgressControl.RackEvaluatorProgressLogPrintLn("Unable to reach system. Attemping to read rack version. Failed attempt " + versionRetry + "/" + GET_VERSION_RETRIES + ". Trying again."); });
                         }
                         System.Threading.Thread.Sleep(1000);
                     }
@@ -87,18 +87,18 @@ namespace sheep.src.Windows.Pages
                     }
                     else
                     {
-                        this.Dispatcher.Invoke(() => { ProgressControl.RackEvaluatorProgressLogPrintLn("Failed to fetch rack version " + versionRetry + "/" + GET_VERSION_RETIRES + " attempts."); });
+                        this.Dispatcher.Invoke(() => { ProgressControl.RackEvaluatorProgressLogPrintLn("Failed to fetch rack version " + versionRetry + "/" + GET_VERSION_RETRIES + " attempts."); });
                     }
                     EvaluationControl.AddRackVersion(rack, rackVersion);
 
                     versionRetry = 0;
-                    while (bootloaderVersion == SheepConstants.UNKNOWN_VERSION && versionRetry < GET_VERSION_RETIRES)
+                    while (bootloaderVersion == SheepConstants.UNKNOWN_VERSION && versionRetry < GET_VERSION_RETRIES)
                     {
                         bootloaderVersion = Application.ReadBootloaderVersion(rack);
                         versionRetry++;
                         if (bootloaderVersion == SheepConstants.UNKNOWN_VERSION)
                         {
-                            this.Dispatcher.Invoke(() => { ProgressControl.RackEvaluatorProgressLogPrintLn("Unable to reach system. Attemping to read rack version. Failed attempt " + versionRetry + "/" + GET_VERSION_RETIRES + ". Trying again."); });
+                            this.Dispatcher.Invoke(() => { ProgressControl.RackEvaluatorProgressLogPrintLn("Unable to reach system. Attemping to read rack version. Failed attempt " + versionRetry + "/" + GET_VERSION_RETRIES + ". Trying again."); });
                         }
                         System.Threading.Thread.Sleep(1000);
                     }
@@ -108,7 +108,7 @@ namespace sheep.src.Windows.Pages
                     }
                     else
                     {
-                        this.Dispatcher.Invoke(() => { ProgressControl.RackEvaluatorProgressLogPrintLn("Failed to fetch bootloader version " + versionRetry + "/" + GET_VERSION_RETIRES + " attempts."); });
+                        this.Dispatcher.Invoke(() => { ProgressControl.RackEvaluatorProgressLogPrintLn("Failed to fetch bootloader version " + versionRetry + "/" + GET_VERSION_RETRIES + " attempts."); });
                     }
                     EvaluationControl.AddRackBootloaderVersion(rack, bootloaderVersion);
                 }
@@ -190,7 +190,7 @@ namespace sheep.src.Windows.Pages
             while (rfValue != 0) { //while RF is ON
                 if (retryCount != 0) //used to sleep for 9 seconds, 3 times, then continue onward
                 {
-                    if (retryCount > this.WAITING_FOR_RF_MAX_RETIRES)
+                    if (retryCount > this.WAITING_FOR_RF_MAX_RETRIES)
                     {
                         MessageBox.Show("Unable to verify RF is toggled off. Please try again later.", "RF On/Off Error");
                         return false;
