@@ -134,10 +134,10 @@ namespace sheep.src.Windows.Pages
                     {
                         ProgressControl.RackEvaluatorProgressLogPrintLn("Issue detected. Attempting to retry " + EvaluationControl.GetRackInfoRetryCount(rack) + "/" + MAX_NUMBER_OF_RETRIES);
 
-                        double retryVal = ((double)EvaluationControl.GetRackInfoRetryCount(rack) / (double)MAX_NUMBER_OF_RETRIES * ( 1.0 / (double)numOfRacks) + ((rack - 1) / (double)numOfRacks))  * 100;
+                        double retryVal = ((double)EvaluationControl.GetRackInfoRetryCount(rack) / MAX_NUMBER_OF_RETRIES * (1.0 / numOfRacks) + ((rack - 1) / (double)numOfRacks)) * 100;
                         retryVal = Math.Round(retryVal, 0);
                         ProgressControl.RackEvaluatorProgressBar.Value = retryVal - 1;
-                        ProgressControl.RackEvaluatorProgressText.Text = String.Format($"{retryVal - 1}%");
+                        ProgressControl.RackEvaluatorProgressText.Text = $"{retryVal - 1}%";
                     });
 
                     Application.TakeRackOutOfBootloaderMode(rack);
@@ -147,13 +147,13 @@ namespace sheep.src.Windows.Pages
                 }
 
                 Application.TakeRackOutOfBootloaderMode(rack);
-                int x = Application.CheckIfRackInBootloaderMode(rack);
+                Application.CheckIfRackInBootloaderMode(rack);
 
                 this.Dispatcher.Invoke(() =>
                 {
-                    double val = ((double)rack / (double)numOfRacks) * 100;
+                    double val = ((double)rack / numOfRacks) * 100;
                     ProgressControl.RackEvaluatorProgressBar.Value = val;
-                    ProgressControl.RackEvaluatorProgressText.Text = String.Format($"{val}%");
+                    ProgressControl.RackEvaluatorProgressText.Text = $"{val}%";
                     ProgressControl.RackEvaluatorProgressLogPrintLn("Complete.");
                 });
                 isRetryingAttempt = false;
